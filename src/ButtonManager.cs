@@ -106,7 +106,7 @@ public class ButtonManager : MonoBehaviour
       IEnumerator ControllerTouchCoroutine( ObserverTouch touch )
       {
             ButtonDown( touch );
-            yield return DoGoLibrary.WaitForRealSeconds( this, 0.2f );
+            yield return GalmeLorLibrary.WaitForRealSeconds( this, 0.2f );
             ButtonUp( touch );
             blockControllerTouch = false;
       }
@@ -819,7 +819,7 @@ public class ButtonManager : MonoBehaviour
       /// </summary>
       private void BirdButtonUp( int index )
       {
-            DoGoLibrary.EditorLog( "BirdButtonUp " + index + ", GameScript.Instance.shopButtonsAndCrosspromoManager.IsCPCharacter( index-1 ) = " + GameScript.Instance.shopButtonsAndCrosspromoManager.IsCPCharacter( index - 1 )
+            GalmeLorLibrary.EditorLog( "BirdButtonUp " + index + ", GameScript.Instance.shopButtonsAndCrosspromoManager.IsCPCharacter( index-1 ) = " + GameScript.Instance.shopButtonsAndCrosspromoManager.IsCPCharacter( index - 1 )
                   + ", GameScript.Instance.GetButtonState( index-1 ) = " + GameScript.Instance.GetButtonState( index - 1 ) );
 
             if ( GameScript.Instance.shopButtonsAndCrosspromoManager.IsCPCharacter( index - 1 ) )

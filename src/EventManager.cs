@@ -107,7 +107,7 @@ public class EventManager : MonoBehaviour {
 			
 				Dictionary<string,string> paramStart =  new Dictionary<string,string>();
 				paramStart.Add("bird ID", GameScript.Instance.currentBirdId.ToString());
-				paramStart.Add("games played", GameScript.Instance.gamesPlayedCounter.ToString());
+				paramStart.Add("games played", GameScript.Instance.GamesPlayed.ToString());
 				paramStart.Add("game mode", GameScript.Instance.gameMode.ToString());
 				LogEvent(type.ToString(), paramStart);
 			
@@ -176,7 +176,7 @@ public class EventManager : MonoBehaviour {
 	private void HandleTrackingEvent (AMPWFTrackingType t)
 	{
 		Dictionary<string,string> paramTracking =  new Dictionary<string,string>();
-		paramTracking.Add("games played", GameScript.Instance.gamesPlayedCounter.ToString());
+		paramTracking.Add("games played", GameScript.Instance.GamesPlayed.ToString());
 			
 		// Logged as "AMPWFEVENT_" plus the tracking type name, with the games played count.
 		LogEvent("AMPWFEVENT_" + t, paramTracking);

@@ -26,7 +26,7 @@ public class GameOverPopup : MonoBehaviour {
 	
 	private int saveMeStartPrice = 10;
 
-	public Label saveMeForDiamentsTxt = null;
+	public exSpriteFont saveMeForDiamentsTxt = null;
 	
 	[HideInInspector]
 	public int videoSaveInOneGameCount = 1;		//maksymalna ilosc prob pokazania video

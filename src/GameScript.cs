@@ -2039,6 +2039,7 @@ public class GameScript : MonoBehaviour
 		}
 		
 		lastGameCounter.text = "Floor reached: " + reachedFloor;
+		PlayerPrefs.SetInt("lastReachedFloor", reachedFloor);
         screenshotTxt.text = lastGameCounter.text + "\n" + bestFloorCounter.text + "\n" + gamesPlayedCounter.text;
 		if (EasyMode)
         {

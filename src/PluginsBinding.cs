@@ -386,8 +386,8 @@ public class PluginsBinding : MonoBehaviour
 	{
 		// Buttons are re-enabled half a second after returning, and a pending re-enable is
 		// replaced rather than doubled.
-		CancelInvoke("EnableButtons");
-		Invoke("EnableButtons", 0.5f);
+		CancelInvoke("AmpwfEnableButtons");
+		Invoke("AmpwfEnableButtons", 0.5f);
 
 		Debug.Log("BackFromBattlesScreen");
 
