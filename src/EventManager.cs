@@ -172,6 +172,10 @@ public class EventManager : MonoBehaviour {
 		
 		AMPWFHandler.TrackingEvent += HandleTrackingEvent;
 	}
+
+	private void OnDestroy(){
+		AMPWFHandler.TrackingEvent -= HandleTrackingEvent;
+	}
 	
 	private void HandleTrackingEvent (AMPWFTrackingType t)
 	{

@@ -38,7 +38,7 @@ public static class AMPWFUtil
 
 public class AMPWFHandler
 {
-    public const string GuestName = "Guest";
+    internal const string GuestName = "Guest";
 
     static readonly AMPWFHandler instance = new AMPWFHandler();
     static bool pushStartsGame = true;

@@ -53,8 +53,7 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.deltaTime = FrameSeconds * Time.timeScale;
-            Time.time += Time.deltaTime;
-            Time.realtimeSinceStartup += FrameSeconds;
+            Time.Advance(0.02 * Time.timeScale, 0.02);
             Input.BeginFrame();
 
             if (Time.timeScale > 0)
@@ -71,7 +70,7 @@ namespace UnityEngine
             foreach (Coroutine co in routines.ToArray())
             {
                 if (!co.finished && ((co.resumeFrame > 0 && Time.frameCount >= co.resumeFrame)
-                    || (co.resumeTime >= 0 && Time.time >= co.resumeTime)))
+                    || (co.resumeTime >= 0 && Reached(co.resumeTime))))
                     Advance(co);
             }
             RunDelayed();
@@ -104,7 +103,7 @@ namespace UnityEngine
         public static void Run(float seconds)
         {
             int frames = (int)Math.Round(seconds / FrameSeconds, MidpointRounding.AwayFromZero);
-            for (int i = 0; i < frames && !QuitRequested; i++)
+            for (int i = 0; i < frames; i++)
                 Step();
         }
 
@@ -121,9 +120,8 @@ namespace UnityEngine
             QuitRequested = false;
             Input.Clear();
             Time.frameCount = 0;
-            Time.time = 0;
             Time.deltaTime = 0;
-            Time.realtimeSinceStartup = 0;
+            Time.Rewind();
             Time.timeScale = 1;
             Screen.width = 640;
             Screen.height = 1136;
@@ -147,12 +145,18 @@ namespace UnityEngine
         /// <summary>realtimeSinceStartup jumps (the app was in the background).</summary>
         public static void AdvanceRealtime(float seconds)
         {
-            Time.realtimeSinceStartup += seconds;
+            Time.Advance(0f, seconds);
         }
 
         internal static void LoadLevel(int level)
         {
             pendingLevel = level;
+        }
+
+        // Time.time has reached t (frames of 0.02 s do not add up exactly in floats).
+        static bool Reached(float t)
+        {
+            return Time.time >= t - 1e-4f;
         }
 
         static bool Runs(Component c)
@@ -241,8 +245,9 @@ namespace UnityEngine
 
         internal static void DestroyNow(Object obj)
         {
-            if (Object.IsNull(obj))
+            if (Object.IsNull(obj) || obj.dying)
                 return;
+            obj.dying = true;
             anyDestroyed = true;
             GameObject go = obj as GameObject;
             if (go != null)
@@ -255,6 +260,7 @@ namespace UnityEngine
             {
                 if (c is Transform)
                 {
+                    c.dying = false;
                     Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
                     return;
                 }
@@ -270,10 +276,14 @@ namespace UnityEngine
         {
             if (go.destroyed)
                 return;
+            go.dying = true;
             foreach (Component c in go.comps.ToArray())
             {
-                if (c.awoken && !c.destroyed && c is MonoBehaviour)
+                if (c.awoken && !c.destroyed && !c.dying && c is MonoBehaviour)
+                {
+                    c.dying = true;
                     Call(c, Cache(c.GetType()).onDestroy, null);
+                }
             }
             foreach (Component c in go.comps)
                 c.destroyed = true;
@@ -335,7 +345,7 @@ namespace UnityEngine
         {
             foreach (Delayed d in delayed.OrderBy(x => x.due).ToArray())
             {
-                if (d.due > Time.time || !delayed.Contains(d))
+                if (!Reached(d.due) || !delayed.Contains(d))
                     continue;
                 if (d.target != null)
                 {

@@ -8,6 +8,7 @@ namespace UnityEngine
     public class Object
     {
         internal bool destroyed;
+        internal bool dying;
         internal string objectName = "";
 
         public virtual string name

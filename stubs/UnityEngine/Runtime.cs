@@ -12,16 +12,31 @@ namespace UnityEngine
     {
         static float scale = 1f;
 
-        public static float time { get; internal set; }
+        static double scaledClock;
+        static double realClock;
+
+        public static float time { get { return (float)scaledClock; } }
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get { return Engine.FrameSeconds; } }
-        public static float realtimeSinceStartup { get; internal set; }
+        public static float realtimeSinceStartup { get { return (float)realClock; } }
         public static int frameCount { get; internal set; }
 
         public static float timeScale
         {
             get { return scale; }
             set { scale = value; }
+        }
+
+        internal static void Advance(double scaled, double real)
+        {
+            scaledClock += scaled;
+            realClock += real;
+        }
+
+        internal static void Rewind()
+        {
+            scaledClock = 0;
+            realClock = 0;
         }
     }
 
