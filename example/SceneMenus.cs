@@ -296,7 +296,9 @@ public static partial class Scene
 		Text( "GameCenterStatus", gameCenter.transform, 0f, -0.4f, "Sign In" );
 
 		GameObject saveGame = Button( "saveGame", w, 0f, -4f, 0f );
-		GameObject cloud = Make( "cloudStatus", saveGame.transform, 0.4f, 0f, -0.1f );
+		// Beside the load-game button, not under it: that button is hidden while signed out, and
+		// CloudButtonController.Instance only finds an active object (a canceled sign-in shows failed).
+		GameObject cloud = Make( "cloudStatus", w, 0.4f, -4f, -0.1f );
 		CloudButtonController cloudButton = cloud.AddComponent<CloudButtonController>();
 		cloudButton.greenColor = new Color( 0.3f, 0.85f, 0.3f, 1f );
 		cloudButton.redColor = new Color( 0.9f, 0.25f, 0.2f, 1f );

@@ -47,8 +47,10 @@ public static class StandInDialog
         }
         open.RemoveAt(0);
         Console.WriteLine("[dialog] answered: " + picked);
+        // A dialog opened by the answer itself prints when it opens; one that waited prints now.
+        bool waited = open.Count > 0;
         d.onAnswer(picked);
-        if (open.Count > 0)
+        if (waited)
             Print(open[0]);
         return true;
     }
