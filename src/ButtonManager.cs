@@ -336,7 +336,7 @@ public class ButtonManager : MonoBehaviour
                                     NavigationController.Instance.DeactivateWindows();
                               }
                               else
-                                    GameScript.Instance.MissingMoney( GameScript.Instance.gameOverPopup.saveMeCurrentPrice );
+                                    GameScript.Instance.MissingMoney( GameScript.Instance.gameOverPopup.saveMeCurrentPrice - GameScript.Instance.Points );
                         }
                         break;
 

@@ -668,8 +668,7 @@ public class GameScript : MonoBehaviour
     }
 
     /// <summary>
-    /// The pack is chosen from the amount passed in. TryBuyBird passes the bird's full price, not
-    /// the difference.
+    /// The pack is chosen from the amount passed in: what the price lacks beyond the points held.
     /// </summary>
     public void MissingMoney(int missingMoney)
     {
@@ -2989,7 +2988,7 @@ public class GameScript : MonoBehaviour
 			return true;
 		}
 		
-		MissingMoney(birdsPrices[id]);
+		MissingMoney(birdsPrices[id] - Points);
 		return false;
 	}
 
