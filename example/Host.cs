@@ -17,12 +17,7 @@ public static class Host
 	public static void Main( string[] args )
 	{
 		Start();
-		string line;
-		while ( ( line = Console.In.ReadLine() ) != null )
-		{
-			if ( !Execute( line ) )
-				break;
-		}
+		Run( Console.In );
 	}
 
 	/// <summary>
@@ -42,7 +37,11 @@ public static class Host
 	/// </summary>
 	public static void Run( string script )
 	{
-		StringReader reader = new StringReader( script );
+		Run( new StringReader( script ) );
+	}
+
+	static void Run( TextReader reader )
+	{
 		string line;
 		while ( ( line = reader.ReadLine() ) != null )
 		{

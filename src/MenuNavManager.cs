@@ -52,13 +52,7 @@ public class MenuNavManager : MonoBehaviour
 		if ( buttons.Count == 0 )
 			return;
 
-		int index = buttons.IndexOf( currentButton ) + step;
-		if ( index < 0 )
-			index = 0;
-		if ( index > buttons.Count - 1 )
-			index = buttons.Count - 1;
-
-		Select( buttons[index] );
+		Select( buttons[Mathf.Clamp( buttons.IndexOf( currentButton ) + step, 0, buttons.Count - 1 )] );
 	}
 
 	void Select( ObserverCollider button )

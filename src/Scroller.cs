@@ -103,11 +103,7 @@ public class Scroller : MonoBehaviour
 
 	int ClampPage( int page )
 	{
-		if ( page < 0 )
-			return 0;
-		if ( page > pageCount - 1 )
-			return pageCount - 1;
-		return page;
+		return Mathf.Clamp( page, 0, pageCount - 1 );
 	}
 
 	float PageX( int page )

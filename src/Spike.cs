@@ -128,7 +128,7 @@ public class Spike : MonoBehaviour
     void CountFloors(float birdY)
     {
         GameScript game = GameScript.Instance;
-        game.currentFloor = floor + (int)System.Math.Floor((birdY - trans.position.y) / floorHeight);
+        game.currentFloor = floor + Mathf.FloorToInt((birdY - trans.position.y) / floorHeight);
         while (game.reachedFloor < game.currentFloor)
         {
             game.reachedFloor++;

@@ -311,7 +311,7 @@ class AMPWFServer
             string[] f = line.Split('\t');
             for (int i = 0; i < f.Length; i++)
             {
-                f[i] = Unescape(f[i]);
+                f[i] = PlayerPrefs.Unescape(f[i]);
             }
             if (f[0] == "wins")
             {
@@ -362,31 +362,8 @@ class AMPWFServer
         string[] escaped = new string[fields.Length];
         for (int i = 0; i < fields.Length; i++)
         {
-            escaped[i] = Escape(fields[i] ?? "");
+            escaped[i] = PlayerPrefs.Escape(fields[i] ?? "");
         }
         return string.Join("\t", escaped);
-    }
-
-    static string Escape(string s)
-    {
-        return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-    }
-
-    static string Unescape(string s)
-    {
-        StringBuilder sb = new StringBuilder();
-        for (int i = 0; i < s.Length; i++)
-        {
-            if (s[i] == '\\' && i + 1 < s.Length)
-            {
-                i++;
-                sb.Append(s[i] == 't' ? '\t' : s[i] == 'n' ? '\n' : s[i] == 'r' ? '\r' : s[i]);
-            }
-            else
-            {
-                sb.Append(s[i]);
-            }
-        }
-        return sb.ToString();
     }
 }

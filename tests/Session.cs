@@ -32,7 +32,8 @@ static class Session
         return Capture(() => Host.Run(script));
     }
 
-    static string Capture(Action action)
+    /// <summary>What the game and the stand-ins print while the action runs.</summary>
+    public static string Capture(Action action)
     {
         TextWriter console = Console.Out;
         StringWriter output = new StringWriter();

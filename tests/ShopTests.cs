@@ -8,29 +8,19 @@ public class ShopTests
     const string Video = "\ntap shop_coinVideoAd\nwait 1\nanswer watched\nwait 1";
     const string Round = "\ntap play2\nwait 1\njump\nwait 0.5\ntap pause\nwait 1\ntap pauseBackToMenu\nwait 8";
 
-    /// <summary>What the game prints while the test itself calls into it.</summary>
-    static string Printed(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try { action(); } finally { Console.SetOut(console); }
-        return output.ToString();
-    }
-
     /// <summary>A finger on the button, and the user pays the store request it makes.</summary>
     static string Pay(string button, string productId)
     {
         GameObject target = GameObject.Find(button);
-        string output = Printed(() => target.SendMessage("OnMouseDown")) + Session.Play("wait 0.02");
-        output += Printed(() => { target.SendMessage("OnMouseUp"); PluginManager.CompletePurchaseForTest(productId); });
+        string output = Session.Capture(() => target.SendMessage("OnMouseDown")) + Session.Play("wait 0.02");
+        output += Session.Capture(() => { target.SendMessage("OnMouseUp"); PluginManager.CompletePurchaseForTest(productId); });
         return output + Session.Play("wait 1");
     }
 
     /// <summary>A spike's hit (the call Spike makes) ends the round; the game-over popup runs out.</summary>
     static string Die()
     {
-        return Printed(() => GameScript.Instance.GameOverPopup(0)) + Session.Play("wait 12");
+        return Session.Capture(() => GameScript.Instance.GameOverPopup(0)) + Session.Play("wait 12");
     }
 
     [Fact]

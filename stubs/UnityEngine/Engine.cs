@@ -1,6 +1,6 @@
 // Stand-in for the engine's player loop: the host steps frames of 0.02 s and the scheduler sends the
 // script messages (Awake, Start, FixedUpdate, Update, LateUpdate, OnDestroy, OnApplicationPause), runs
-// coroutines, Invokes and delayed Destroys, moves the 2D bodies and loads levels through the host's builder.
+// coroutines and Invokes, moves the 2D bodies and loads levels through the host's builder.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +25,6 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public string methodName;
-            public Object target;
             public float due;
         }
 
@@ -292,11 +291,6 @@ namespace UnityEngine
                 DestroyGameObject(child.gameObject);
         }
 
-        internal static void DestroyLater(Object obj, float t)
-        {
-            delayed.Add(new Delayed { target = obj, due = Time.time + t });
-        }
-
         static void DestroyAll()
         {
             foreach (GameObject go in objects.ToArray())
@@ -326,7 +320,7 @@ namespace UnityEngine
             objects.RemoveAll(go => go.destroyed);
             components.RemoveAll(c => c.destroyed);
             routines.RemoveAll(co => co.finished || co.owner.destroyed);
-            delayed.RemoveAll(d => d.owner != null && d.owner.destroyed);
+            delayed.RemoveAll(d => d.owner.destroyed);
         }
 
         // ---- Invoke ----
@@ -347,12 +341,6 @@ namespace UnityEngine
             {
                 if (!Reached(d.due) || !delayed.Contains(d))
                     continue;
-                if (d.target != null)
-                {
-                    delayed.Remove(d);
-                    DestroyNow(d.target);
-                    continue;
-                }
                 if (d.owner.destroyed)
                 {
                     delayed.Remove(d);

@@ -63,11 +63,6 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            Engine.DestroyLater(obj, t);
-        }
-
         public static Object FindObjectOfType(Type type)
         {
             foreach (Component c in Engine.components)
@@ -116,16 +111,6 @@ namespace UnityEngine
         {
             return owner.GetComponentInChildren<T>();
         }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return owner.GetComponentsInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return owner.GetComponentsInChildren<T>(includeInactive);
-        }
     }
 
     public class Behaviour : Component
@@ -144,10 +129,6 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         bool activeSelfFlag = true;
         Transform trans;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -226,26 +207,10 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            List<T> found = new List<T>();
-            foreach (Component c in comps)
-            {
-                if (!c.destroyed && c is T)
-                    found.Add((T)(object)c);
-            }
-            return found.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             T[] all = GetComponentsInChildren<T>(false);
             return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -312,12 +277,6 @@ namespace UnityEngine
         {
             get { return localScl; }
             set { localScl = value; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRot.eulerAngles; }
-            set { localRot = Quaternion.Euler(value); }
         }
 
         public Vector3 lossyScale
@@ -399,27 +358,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return children[index];
-        }
-
-        public Transform Find(string name)
-        {
-            Transform t = this;
-            foreach (string part in name.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform c in t.children)
-                {
-                    if (c.gameObject.objectName == part)
-                    {
-                        next = c;
-                        break;
-                    }
-                }
-                if (next == null)
-                    return null;
-                t = next;
-            }
-            return t;
         }
 
         public void Translate(Vector3 translation)

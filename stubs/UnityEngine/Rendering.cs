@@ -71,14 +71,6 @@ namespace UnityEngine
             float y = (position.y - cam.y) / size * Screen.height / 2f + Screen.height / 2f;
             return new Vector3(x, y, position.z - cam.z);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            Vector3 cam = transform.position;
-            float x = (position.x - Screen.width / 2f) / (Screen.width / 2f) * size * aspect + cam.x;
-            float y = (position.y - Screen.height / 2f) / (Screen.height / 2f) * size + cam.y;
-            return new Vector3(x, y, position.z + cam.z);
-        }
     }
 
     public class Material : Object

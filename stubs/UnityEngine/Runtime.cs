@@ -270,7 +270,8 @@ namespace UnityEngine
             Save();
         }
 
-        // One line a key: type (i, f, s), tab, key, tab, value; backslash, tab and newlines escaped.
+        // One line a key: type (i, f, s), tab, key, tab, value; backslash, tab and newlines escaped
+        // (Escape and Unescape also serve the multiplayer stand-in's file).
         static void Load()
         {
             store = new Dictionary<string, object>();
@@ -306,12 +307,12 @@ namespace UnityEngine
             File.WriteAllText(Path.Combine(Application.persistentDataPath, FileName), sb.ToString(), new UTF8Encoding(false));
         }
 
-        static string Escape(string s)
+        internal static string Escape(string s)
         {
             return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\r", "\\r").Replace("\n", "\\n");
         }
 
-        static string Unescape(string s)
+        internal static string Unescape(string s)
         {
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < s.Length; i++)
