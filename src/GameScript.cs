@@ -3212,6 +3212,7 @@ public class GameScript : MonoBehaviour
 					DisableSettings();
 					DisableBirdsShop();
 					DisableCoinsShop();
+					NavigationController.Instance.EnableWindowWithDelay( NavigationController.WindowType.mainMenu, 1.33f );
 				}
 				else
 				{

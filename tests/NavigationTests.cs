@@ -35,6 +35,22 @@ public class NavigationTests
     }
 
     [Fact]
+    public void TheBackKeyLeavingTheBirdShopHandsTheHighlightToTheMainMenu()
+    {
+        Session.Start("wait 5\nkey DownArrow\nwait 0.1\nkey Return\nwait 2.5");
+        Assert.True(Highlighted("shop_bird1"));
+
+        string output = Session.Play("key Escape\nwait 3\nkey DownArrow\nwait 0.1");
+        Assert.Contains("EnableWindowWithDelay: mainMenu", output);
+        Assert.True(Highlighted("shopBirds"));
+
+        output = Session.Play("key Return\nwait 2");
+        Assert.Contains("EnableWindowWithDelay: birdsShop", output);
+        Assert.DoesNotContain("purchase request", output);
+        Session.NoErrors(output);
+    }
+
+    [Fact]
     public void ThePausePopupGetsItsWindowAndReturnResumes()
     {
         Session.Start("wait 5\ntap play2\nwait 1\njump\nwait 0.3\ntap pause\nwait 2");
