@@ -106,9 +106,11 @@ public static partial class Scene
 		mode.beforeObj = Sprite( "modeLocked", gameMode.transform, 0.3f, 0f, -0.1f, 0.3f, 0.3f ).gameObject;
 		mode.afterObj = Sprite( "modeUnlocked", gameMode.transform, 0.3f, 0f, -0.1f, 0.3f, 0.3f ).gameObject;
 		mode.sprite = Sprite( "modeSprite", gameMode.transform, 0f, 0f, -0.05f, 1f, 1f );
-		ColorEffect modeEffect = mode.sprite.gameObject.AddComponent<ColorEffect>();
+		// The flash overlay over the mode sprite, at rest in the effect colour of the normal mode.
+		exSprite modeOverlay = Sprite( "modeEffect", gameMode.transform, 0f, 0f, -0.07f, 1f, 1f );
+		modeOverlay.color = mode.normalModeColorEffect;
+		ColorEffect modeEffect = modeOverlay.gameObject.AddComponent<ColorEffect>();
 		modeEffect.defaultColorOn = Color.white;
-		modeEffect.defaultColorOff = Color.white;
 		mode.colorEffect = modeEffect;
 		game.modeButtonController = mode;
 

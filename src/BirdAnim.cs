@@ -80,6 +80,8 @@ public class BirdAnim : MonoBehaviour
         if (rightDirection)
         {
             trans.localScale = rightScale;
+            // ResetBird restores this mirrored scale, so a reset bird faces its start direction.
+            startScale = rightScale;
         }
     }
 

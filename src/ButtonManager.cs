@@ -229,10 +229,6 @@ public class ButtonManager : MonoBehaviour
             else
                   return;
 
-            // Check if buttons are disabled
-            if ( PluginsBinding.Instance.DisabledButtons || disableButtons || GameScript.Instance.switching || PluginsBinding.Instance.waitingForPurchase )
-                  return;
-
             Button button = GetButton( touch );
             // The highlight is turned off before the availability checks below, so a press that
             // lit it is always cleared, even if the release is then rejected.
@@ -242,6 +238,10 @@ public class ButtonManager : MonoBehaviour
             // Turn off highlight
             if ( buttonHighlights[ ( int )button ] )
                   buttonHighlights[ ( int )button ].enabled = false;
+
+            // Check if buttons are disabled
+            if ( PluginsBinding.Instance.DisabledButtons || disableButtons || GameScript.Instance.switching || PluginsBinding.Instance.waitingForPurchase )
+                  return;
 
             // Check in which state this button is available
             if ( enabledInState[ ( int )button ] != GameState.all && ( int )enabledInState[ ( int )button ] != ( int )GameScript.Instance.currentState )

@@ -1184,6 +1184,8 @@ public class GameScript : MonoBehaviour
     void OnDestroy()
     {
         PluginManager.PluginManagerIsReadyEvent -= PMIsReady;
+        PushNotificationsAndroid.OnRegisteredForPushNotificationsEvent -= SetNotificationButtonOnAndroidOn;
+        PushNotificationsAndroid.OnUnRegisteredForPushNotificationsEvent -= SetNotificationButtonOnAndroidOff;
         instance = null;
     }
 
@@ -1447,7 +1449,7 @@ public class GameScript : MonoBehaviour
         allowExitFromGameOverPopup = CheckRemoteBoolParameterValue("ENABLE_EXIT_BUTTON_ON_GAMEOVER_POPUP");
         UpdateMainButtons();
 		
-		shareTxt = PluginManager.GetRemoteParameter("AMPWF_SHARE_SCORE_MESSAGE");
+		shareTxt = PluginManager.GetRemoteParameter("AMPWF_SHARE_SCORE_MESSAGE") ?? string.Empty;
         shareTitleString = PluginManager.GetRemoteParameter("AMPWF_SHARE_TITLE");
 		
 		// A missing or non-numeric remote value gives a reward of 0. A reward of 0 hides the
@@ -3106,6 +3108,7 @@ public class GameScript : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		RenderTexture rt = new RenderTexture(width, height, 24);
 		screenshotCamera.targetTexture = rt;
+		UnityEngine.Object.Destroy(screenshot);
 		screenshot = new Texture2D(width, height, TextureFormat.RGB24, false);
 		screenshotCamera.Render();
 		yield return new WaitForEndOfFrame();
@@ -3140,7 +3143,7 @@ public class GameScript : MonoBehaviour
 		}
 	}
 	
-	private string shareTxt;
+	private string shareTxt = string.Empty;
 
     private string shareTitleString = "Bird Climb";
 

@@ -100,8 +100,16 @@ public class GuiAnim : MonoBehaviour
     public void HideImmediately()
     {
         Hide();
-        // Translate moves by hidePos as an offset from the current position, not to it.
-        transform.Translate(hidePos);
+        // Placed at the hidden position at once, with no slide left for Update.
+        if (useLocalPos)
+        {
+            trans.localPosition = hidePosLocal;
+        }
+        else
+        {
+            trans.position = hidePos;
+        }
+        enabled = false;
         if (disableObjectOnHide)
         {
             gameObject.SetActive(false);

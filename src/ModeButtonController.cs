@@ -52,14 +52,14 @@ public class ModeButtonController : MonoBehaviour
         {
             targetIndicatorPos = easyPos;
             sprite.color = easyModeColor;
-            // The flash effect now fades back to the new mode colour.
-            colorEffect.defaultColorOff = easyModeColor;
+            // The flash effect now fades back to the new mode's effect colour.
+            colorEffect.defaultColorOff = easyModeColorEffect;
         }
         else
         {
             targetIndicatorPos = normalPos;
             sprite.color = normalModeColor;
-            colorEffect.defaultColorOff = normalModeColor;
+            colorEffect.defaultColorOff = normalModeColorEffect;
         }
         enabled = true;
     }

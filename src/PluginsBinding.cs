@@ -616,12 +616,14 @@ public class PluginsBinding : MonoBehaviour
 	
 	private void HandleLoadCloudFailEvent()
 	{
+		loadGameOnFirstStart = false;
 		if (Logger.DEBUG == true) PluginManager.ShowPopup("Logger.DEBUG", "Loading saved progress from cloud failed.", "Ok");
 		CloudButtonController.Instance.SetState(CloudButtonController.State.failed);
 	}
 	
 	private void HandleLoadCloudSuccessEvent(byte[] data)
 	{
+		loadGameOnFirstStart = false;
 		// An empty cloud payload means no saved game exists; local prefs are kept and the sync
 		// state is reported as ok.
 		if (data.Length == 0)
@@ -711,11 +713,10 @@ public class PluginsBinding : MonoBehaviour
 	{
 		GameScript.Instance.ChangeGPGCStatus(true, true);
 		
-		// The flag is cleared before loading so a second login event does not load again, and so
-		// AndroidSaveGame stops skipping saves.
+		// The flag is cleared only when the load answers, so AndroidSaveGame keeps skipping saves
+		// until the cloud copy has been read.
 		if (loadGameOnFirstStart == true)
 		{
-			loadGameOnFirstStart = false;
 			AndroidLoadGame();
 		}
 	}
@@ -1371,8 +1372,8 @@ public class PluginsBinding : MonoBehaviour
 		}
 
 		// Only one video or offer wall request may be pending; later calls are ignored until a
-		// success, fail or cancel handler clears the flag. ShowOfferWall sets the flag but no
-		// handler shown here clears it for offer walls.
+		// success, fail or cancel handler clears the flag. No handler answers an offer wall, so
+		// ShowOfferWall clears the flag once the wall is shown.
 		if (waitForVideoOrOfferWallResponse == false)
 		{
 			// Ads are unlocked so a rewarded video can play even after ads were removed or blocked
@@ -1407,6 +1408,8 @@ public class PluginsBinding : MonoBehaviour
 
 				PluginManager.ShowOfferWall(variant);
 			}
+
+			waitForVideoOrOfferWallResponse = false;
 		}
 	}
 

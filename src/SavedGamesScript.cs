@@ -23,8 +23,9 @@ public class SavedGamesScript : MonoBehaviour
 	float previousTimePlayed;
 	private Dictionary<string, string> Dict = new Dictionary<string, string>();
 	/// <summary>
-	/// This flag is read in OnSavedGameOpened when the open completes, not when it starts. If a
-	/// save and a load are started close together, both opens follow whichever call set it last.
+	/// This flag is read in OnSavedGameOpened when the open completes; each open sets it back to
+	/// the value it had when that open started, so a save and a load started close together each
+	/// keep their own.
 	/// </summary>
 	bool isSaving = true;
 	public Texture2D savedImage;
@@ -160,13 +161,14 @@ public class SavedGamesScript : MonoBehaviour
 		{
 
 			ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
+			bool saving = isSaving;
 
 			// Conflicts keep the copy with the longest playtime. This is why SaveGame writes
 			// totalTime as the played time.
 			savedGameClient.OpenWithAutomaticConflictResolution(filename,
 				DataSource.ReadCacheOrNetwork,
 				ConflictResolutionStrategy.UseLongestPlaytime,
-				OnSavedGameOpened);
+				(status, game) => { isSaving = saving; OnSavedGameOpened(status, game); });
 		}
 
 		public void OnSavedGameOpened (SavedGameRequestStatus status, ISavedGameMetadata game)

@@ -146,13 +146,14 @@ public class TimeClock : MonoBehaviour
 		targetEuler.z = 0f;
 		clockFace.localRotation = Quaternion.Euler(targetEuler);
 		
-		// OnCountdownOver does not fire on cancel, and running is only cleared here when a
-		// listener exists.
-		if(!canceled && OnCountdownOver != null)
+		// OnCountdownOver does not fire on cancel; an ended countdown stops running with or
+		// without a listener.
+		if(!canceled)
 		{
 			running = false;
 			
-			OnCountdownOver();
+			if(OnCountdownOver != null)
+				OnCountdownOver();
 		}
 	}
 	
@@ -195,9 +196,12 @@ public class TimeClock : MonoBehaviour
 		targetEuler.z = 0f;
 		clockFace.localRotation = Quaternion.Euler(targetEuler);
 		
-		if(!canceled && OnCountdownOver != null)
+		if(!canceled)
 		{
-			OnCountdownOver();
+			running = false;
+			
+			if(OnCountdownOver != null)
+				OnCountdownOver();
 		}
 	}
 

@@ -77,6 +77,24 @@ public class CloudTests
     }
 
     [Fact]
+    public void NoSaveReachesTheCloudWhileTheFirstLoadIsPending()
+    {
+        Session.Start();
+        WriteCloud(new Dictionary<string, string> { { "points", "250" } });
+        byte[] cloud = File.ReadAllBytes(CloudCopy);
+        Assert.Contains("[Cloud] loaded save1", Session.Play(SignIn.Replace("wait 2\n", "")));
+
+        // A purchase paid in the frame of the sign-in, before the load answers.
+        string output = Session.Capture(() => PluginManager.CompletePurchaseForTest("smallDiamondPack"));
+        Assert.DoesNotContain("[Cloud] saved", output);
+        Assert.Equal(cloud, File.ReadAllBytes(CloudCopy));
+
+        output = Session.Play("wait 1\n" + Round);
+        Assert.Contains("[Cloud] saved save1", output);
+        Session.NoErrors(output);
+    }
+
+    [Fact]
     public void SaveGameButtonOpensTheSelectDialogAndLoadsTheChoice()
     {
         Session.Start(SignIn);

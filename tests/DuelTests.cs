@@ -129,6 +129,16 @@ public class DuelTests
     }
 
     [Fact]
+    public void ADuelLongerThanTheGhostBufferKeepsRecording()
+    {
+        // Untouched, the bird stays on the floor, where no spike is, for over 6000 steps of 0.1 s.
+        string output = Session.Start("wait 5\ntap playVS\nwait 1\nanswer new\nwait 730\n" + EndRound);
+
+        Assert.Contains("[AMPWF] new battle opened", output);
+        Session.NoErrors(output);
+    }
+
+    [Fact]
     public void AGhostSavedToAFileLoadsBackWithTheSameRecords()
     {
         Session.Start("wait 5\ntap play2\nwait 1\n" + Climb);

@@ -56,4 +56,16 @@ public class GameClassesTests
             Assert.InRange(ghost.position.y, recorded[i].y - 1.5f, recorded[i].y + 1.5f);
         }
     }
+
+    [Fact]
+    public void HideImmediatelyPutsAShownSlideAtItsHiddenPlaceAndKeepsItThere()
+    {
+        Session.Start();
+        GuiAnim element = GameScript.Instance.mainMenuElements[0];
+        Assert.True(element.show);
+        element.HideImmediately();
+        Assert.Equal(element.hidePosLocal, element.transform.localPosition);
+        Session.Play("wait 0.1");
+        Assert.Equal(element.hidePosLocal, element.transform.localPosition);
+    }
 }

@@ -98,6 +98,18 @@ public class ShopTests
     }
 
     [Fact]
+    public void AnOfferWallLeavesTheNextRewardedVideoFree()
+    {
+        Session.Start("wait 5\ntap shopCoins\nwait 2");
+        string output = Session.Capture(() => PluginsBinding.Instance.ShowOfferWall(PluginsBinding.BonusType.FreeCoins));
+        output += Session.Play(Video);
+
+        Assert.Contains("[Ads] offer wall GAME", output);
+        Assert.Contains("VIDEO_AD_SUCCESS", output);
+        Assert.Equal(10, GameScript.Instance.Points);
+    }
+
+    [Fact]
     public void EasyModeStaysNormalUnpaidAndOncePaidSwitchesAndReportsToItsBoard()
     {
         string output = Session.Start("wait 5\ntap gameMode\nwait 1");
@@ -109,6 +121,11 @@ public class ShopTests
         Pay("gameMode", "easyMode");
         Assert.True(GameScript.Instance.EasyMode);
         Assert.True(GameScript.Instance.modeButtonController.afterObj.activeSelf);
+        // A flash on the mode button fades back to the easy mode's effect colour.
+        ModeButtonController mode = GameScript.Instance.modeButtonController;
+        mode.colorEffect.SetColor(1f);
+        Session.Play("wait 3");
+        Assert.Equal(mode.easyModeColorEffect, mode.colorEffect.GetComponent<exSprite>().color);
         Session.Play("tap gameMode\nwait 1");
         Assert.False(GameScript.Instance.EasyMode);
         output = Session.Play("tap gameMode\nwait 1" + Round);

@@ -55,6 +55,11 @@ namespace SyvoVex
 
         void AddRecord()
         {
+            // A full buffer, or a shorter one left by Play, grows instead of overflowing.
+            if (ghostDataIndex == ghostData.Length)
+            {
+                Array.Resize(ref ghostData, ghostData.Length * 2 + 1);
+            }
             ghostData[ghostDataIndex++] = new GhostRecord(bodyTrans.position,
                 bodyTrans.rotation.eulerAngles.z, myBirdAnim.rightDirection);   
         }
@@ -268,7 +273,8 @@ namespace SyvoVex
             nextTargetBodyRotation = new Quaternion(0, 0, 0, 1f);
             currentTargetBodyRotation = new Quaternion(0, 0, 0, 1f);
             float ghostRecordTime = 10f;
-            // 6000 slots, 60 times the 10 s this variable names; at 0.1 s steps that allows 600 s.
+            // 6000 slots, 60 times the 10 s this variable names; at 0.1 s steps that holds 600 s
+            // before AddRecord grows it.
             ghostData = new GhostRecord[(int)((ghostRecordTime * 60f) / stepDeltaTime)];
             state = State.idle;
             enabled = false;
