@@ -283,7 +283,7 @@ public class AchievementsManager : MonoBehaviour
 		PluginManager.ReportAchievement(GetAchievementKey(type), Mathf.Clamp01(progress)*100.0f);
 		// Only a full completion is logged as an event; partial tap progress is not.
 		if(progress == 1.0f)
-			EventManager.Instance.LogEvemnAchievement(type);
+			EventManager.Instance.LogEventAchievement(type);
 	}
 	
 	/// <summary>
@@ -322,7 +322,7 @@ public class AchievementsManager : MonoBehaviour
 	/// </summary>
 	public void CheckUnlockBirdsAchievements()
 	{
-		int locked = 0;
+		int unlocked = 0;
 		for(int i = 0; i < GameScript.Instance.birds.Length; i++)
 		{
 			if(GameScript.Instance.GetButtonState(i))
@@ -330,12 +330,12 @@ public class AchievementsManager : MonoBehaviour
 				if(i == 9)
 					ReportAchievement(AchievementType.unlock_duck, 1.0f);
 				if(!GameScript.Instance.shopButtonsAndCrosspromoManager.IsCPCharacter(i))
-					locked++;
+					unlocked++;
 			}
 		}
-		if(locked >= 6)
+		if(unlocked >= 6)
 			ReportAchievement(AchievementType.unlock_6_birds, 1.0f);
-		if(locked == GameScript.Instance.birds.Length - GameScript.Instance.shopButtonsAndCrosspromoManager.cpButtons.Length)
+		if(unlocked == GameScript.Instance.birds.Length - GameScript.Instance.shopButtonsAndCrosspromoManager.cpButtons.Length)
 			ReportAchievement(AchievementType.unlock_all_birds, 1.0f);
 	}
 

@@ -169,7 +169,7 @@ public class BirdAnim : MonoBehaviour
         return ghostRecorder.GetStringData();
     }
 
-    public float FingHighestYPos()
+    public float FindHighestYPos()
     {
         return ghostRecorder.FindHighestPosition();
     }

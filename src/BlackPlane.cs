@@ -27,7 +27,7 @@ public class BlackPlane : MonoBehaviour {
 	}
 	
 	float realDeltaTime;
-	float tmpRealTime;
+	float lastRealTime;
 
 	public void Anim (bool _show) {
 		show = _show;
@@ -39,13 +39,13 @@ public class BlackPlane : MonoBehaviour {
 		
 		// Resets the clock so the first frame's step does not include the time since the last
 		// fade.
-		tmpRealTime = Time.realtimeSinceStartup;
+		lastRealTime = Time.realtimeSinceStartup;
 		enabled = true;
 	}
 
 	void Update () {
-		realDeltaTime = Time.realtimeSinceStartup - tmpRealTime;
-		tmpRealTime = Time.realtimeSinceStartup;
+		realDeltaTime = Time.realtimeSinceStartup - lastRealTime;
+		lastRealTime = Time.realtimeSinceStartup;
 
 		if (show) {
 			// Lerp never lands exactly on the target, so the fade snaps at .74 and .01 alpha.

@@ -147,7 +147,7 @@ public class EventManager : MonoBehaviour {
 		}
 	}
 	
-	public void LogEvemnAchievement(AchievementsManager.AchievementType achievement) {
+	public void LogEventAchievement(AchievementsManager.AchievementType achievement) {
 		
 		
 		// Example: "ACHIEVEMENT_" followed by the achievement enum name.

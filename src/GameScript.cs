@@ -797,7 +797,7 @@ public class GameScript : MonoBehaviour
         Debug.Log("EnableMenuImmediatelyInCashPlay");
         cameraTrans.position = cameraStartPos;
         GetComponent<Camera>().orthographicSize = menuCameraSize;
-        RestoreBirdAfterCachPlay();
+        RestoreBirdAfterCashPlay();
         ReportScores();
         switching = false;
         ButtonManager.disableButtons = false;
@@ -1223,9 +1223,9 @@ public class GameScript : MonoBehaviour
             }
     }
 
-    private bool CanShowChallangeAFrientButton()
+    private bool CanShowChallangeAFriendButton()
     {
-        Debug.LogWarning("====== CanShowChallangeAFrientButton: " + (
+        Debug.LogWarning("====== CanShowChallangeAFriendButton: " + (
             AMPWFHandler.IsLoggedIn()
             && PlayedInMultiplayer
             && !PluginsBinding.Instance.IsInReview()
@@ -1263,7 +1263,7 @@ public class GameScript : MonoBehaviour
 	
 	private void SetMultiplayerButtonOn(bool state)
 	{
-		challangeAFriendButtonObject.SetActive(state && CanShowChallangeAFrientButton());
+		challangeAFriendButtonObject.SetActive(state && CanShowChallangeAFriendButton());
 		if (Logger.DEBUG)
 		{
 			Debug.LogWarning("challangeAFriendButtonObject setActive: " + (state && AMPWFHandler.IsLoggedIn() && PlayedInMultiplayer) 
@@ -1383,15 +1383,15 @@ public class GameScript : MonoBehaviour
 	
 	private bool CheckRemoteBoolParameterValue(string key)
     {
-		string temp = PluginManager.GetRemoteParameter(key);
-		if (string.IsNullOrEmpty(temp))
+		string value = PluginManager.GetRemoteParameter(key);
+		if (string.IsNullOrEmpty(value))
         {
 			return false;
 		}
 		
-		temp = temp.ToUpper();
+		value = value.ToUpper();
 		
-		return (temp == "TRUE" || temp == "YES");
+		return (value == "TRUE" || value == "YES");
 	}
 	
 	private bool allowCashPlayButton;
@@ -1479,15 +1479,15 @@ public class GameScript : MonoBehaviour
 		
 		// The comma list of video rewards defaults to a single 10. A non-numeric element makes
 		// int.Parse throw.
-		string temp = PluginManager.GetRemoteParameter("REWARD_VIDEOFORCOINS_VALUES");
-		if (string.IsNullOrEmpty(temp))
+		string videoRewardsValues = PluginManager.GetRemoteParameter("REWARD_VIDEOFORCOINS_VALUES");
+		if (string.IsNullOrEmpty(videoRewardsValues))
         {
 			videoCoinsRewards = new int[1];
 			videoCoinsRewards[0] = 10;
 		}
         else
         {
-			string[] elements = temp.Split(',');
+			string[] elements = videoRewardsValues.Split(',');
 			videoCoinsRewards = new int[elements.Length];
 			for (int i = 0; i < videoCoinsRewards.Length; i++)
             {
@@ -1529,7 +1529,7 @@ public class GameScript : MonoBehaviour
         {
 			PluginsBinding.Instance.FirstChallangeCheck();
             AMPWFHandler.AllowPushStartsGame(true);
-			challangeAFriendButtonObject.SetActive(CanShowChallangeAFrientButton());
+			challangeAFriendButtonObject.SetActive(CanShowChallangeAFriendButton());
 		}
 		
 		UpdateRateButtons();
@@ -1870,7 +1870,7 @@ public class GameScript : MonoBehaviour
                 break;
 			
 			case GameMode.cashPlay:
-				EnableBirdForCachPlay();
+				EnableBirdForCashPlay();
 				break;
 		}
 		
@@ -2091,7 +2091,7 @@ public class GameScript : MonoBehaviour
 		// that high, the floor is recomputed from that height, e.g. 450/48 rounds to 9. Only the
 		// log uses the corrected value; the reports below send reachedFloor.
 		int tmpReachedFloor = reachedFloor;
-		float reachedYPos = birdAnim.FingHighestYPos();
+		float reachedYPos = birdAnim.FindHighestYPos();
 		// 48 is the height of one floor in world units, which is also the divisor used on the next
 		// line.
 		float expectedYPos = 24f + 48f * (tmpReachedFloor - 1) - 6f;
@@ -2168,8 +2168,8 @@ public class GameScript : MonoBehaviour
 	{
 		shopTutorialIsDisplayed = true;
 		AMPWFHandler.AllowPushStartsGame(false);
-		tutZTmp = tutorialButton.localPosition;
-		tutorialButton.localPosition = new Vector3(tutZTmp.x, tutZTmp.y, -3f);
+		tutorialButtonStartPos = tutorialButton.localPosition;
+		tutorialButton.localPosition = new Vector3(tutorialButtonStartPos.x, tutorialButtonStartPos.y, -3f);
 		shopTutorialObject.SetActive(true);
 		yield return new WaitForSeconds(1.0f);
 		shopTutorialBgAnim.Show();
@@ -2180,7 +2180,7 @@ public class GameScript : MonoBehaviour
 		}
 	}
 	
-	private Vector3 tutZTmp;
+	private Vector3 tutorialButtonStartPos;
 	
 	private void HideShoptutorial()
 	{
@@ -2196,7 +2196,7 @@ public class GameScript : MonoBehaviour
 		shopTutorialTxt.Hide();
 		yield return new WaitForSeconds(1.0f);
 		shopTutorialObject.SetActive(false);
-		tutorialButton.localPosition = tutZTmp;
+		tutorialButton.localPosition = tutorialButtonStartPos;
 		shopTutorialIsDisplayed = false;
 	}
 	
@@ -2525,7 +2525,7 @@ public class GameScript : MonoBehaviour
 		birdIdToRestoreAfterCashPlay = currentBirdId;
 	}
 	
-	public void EnableBirdForCachPlay()
+	public void EnableBirdForCashPlay()
 	{
 		currentBirdId = 0;
 		for (int i = 0; i < birds.Length; i++)
@@ -2543,7 +2543,7 @@ public class GameScript : MonoBehaviour
 		}
 	}
 	
-	public void RestoreBirdAfterCachPlay()
+	public void RestoreBirdAfterCashPlay()
 	{
 		EnableBird(birdIdToRestoreAfterCashPlay);
 	}
@@ -3077,10 +3077,10 @@ public class GameScript : MonoBehaviour
 			PluginsBinding.Instance.BlockAllAds();
 		}
 
-		yield return StartCoroutine(TakingScreenshot2("screenshot.png"));
+		yield return StartCoroutine(TakingScreenshot("screenshot.png"));
 	}
 	
-	private IEnumerator TakingScreenshot2(string screenshotName)
+	private IEnumerator TakingScreenshot(string screenshotName)
 	{
 		for (int i = 0; i < shareScreenshotBirds.Length; i++)
 		{
@@ -3161,7 +3161,7 @@ public class GameScript : MonoBehaviour
 		string pathToImage = string.Empty;
 		string[] shareItems = new string[2];
 		pathToImage = Application.persistentDataPath + "/screenshot.png";
-		yield return StartCoroutine(TakingScreenshot2("screenshot.png"));
+		yield return StartCoroutine(TakingScreenshot("screenshot.png"));
 		shareItems[1] = pathToImage;
 		// Both "$SCORE" and "_result_" placeholders in the remote message are replaced with the
 		// floor count.

@@ -24,8 +24,8 @@ public class GuiAnim : MonoBehaviour
     [HideInInspector]
     public Vector3 hidePos;
     Transform trans;
-    float tmpTime;
-    float deltaTime;
+    float animStartTime;
+    float animTime;
     bool awaked;
 
 
@@ -162,7 +162,7 @@ public class GuiAnim : MonoBehaviour
         }
         // Real time is used so the slide still runs when Time.timeScale is zero, as in a paused
         // menu.
-        tmpTime = Time.realtimeSinceStartup;
+        animStartTime = Time.realtimeSinceStartup;
         show = true;
         enabled = true;
         if (disableObjectOnHide)
@@ -190,7 +190,7 @@ public class GuiAnim : MonoBehaviour
 
     public void Hide()
     {
-        tmpTime = Time.realtimeSinceStartup;
+        animStartTime = Time.realtimeSinceStartup;
         show = false;
         enabled = true;
     }
@@ -200,7 +200,7 @@ public class GuiAnim : MonoBehaviour
         // Time since the slide began, not the frame delta: the Lerp factor grows each frame, so
         // the motion speeds up and reaches the target. For example, with speed 0.5, after 2 s the
         // factor is 1.
-        deltaTime = Time.realtimeSinceStartup - tmpTime;
+        animTime = Time.realtimeSinceStartup - animStartTime;
         if (useLocalPos)
         {
             if (show)
@@ -209,7 +209,7 @@ public class GuiAnim : MonoBehaviour
                 // approaching it forever.
                 if (Vector3.Distance(trans.localPosition, showPosLocal) > 0.03f)
                 {
-                    trans.localPosition = Vector3.Lerp(trans.localPosition, showPosLocal, deltaTime * speed);
+                    trans.localPosition = Vector3.Lerp(trans.localPosition, showPosLocal, animTime * speed);
                 }
                 else
                 {
@@ -221,7 +221,7 @@ public class GuiAnim : MonoBehaviour
             {
                 if (Vector3.Distance(trans.localPosition, hidePosLocal) > 0.03f)
                 {
-                    trans.localPosition = Vector3.Lerp(trans.localPosition, hidePosLocal, deltaTime * speed);
+                    trans.localPosition = Vector3.Lerp(trans.localPosition, hidePosLocal, animTime * speed);
                 }
                 else
                 {
@@ -240,7 +240,7 @@ public class GuiAnim : MonoBehaviour
             {
                 if (Vector3.Distance(trans.position, showPos) > 0.03f)
                 {
-                    trans.position = Vector3.Lerp(trans.position, showPos, deltaTime * speed);
+                    trans.position = Vector3.Lerp(trans.position, showPos, animTime * speed);
                 }
                 else
                 {
@@ -252,7 +252,7 @@ public class GuiAnim : MonoBehaviour
             {
                 if (Vector3.Distance(trans.position, hidePos) > 0.03f)
                 {
-                    trans.position = Vector3.Lerp(trans.position, hidePos, deltaTime * speed);
+                    trans.position = Vector3.Lerp(trans.position, hidePos, animTime * speed);
                 }
                 else
                 {

@@ -228,13 +228,13 @@ public class PluginsBinding : MonoBehaviour
 		}
 	}
 	
-	private void PurchaseSuccessful(string obj)
+	private void PurchaseSuccessful(string productId)
 	{
 		// The product index is the position in inAppId, which must stay in the same order as the
 		// ProductName enum. An unknown id grants nothing but still hides the indicator.
 		for (int i = 0; i < inAppId.Length; i++)
 		{
-			if (obj.Equals(inAppId[i]))
+			if (productId.Equals(inAppId[i]))
 			{
 				SuccessfulBuyProduct((ProductName)i);
 				break;
@@ -803,7 +803,7 @@ public class PluginsBinding : MonoBehaviour
 		BlockAllAds();
 	}
 	
-	private void PurchaseFailed(string obj)
+	private void PurchaseFailed(string productId)
 	{
 		PluginManager.ShowPopup("Purchase Failed", "You can try again later", "Ok");
 		HideIndicator();

@@ -103,7 +103,7 @@ public class SoundManager : MonoBehaviour {
 	public bool sfx = true;
 	public bool music = true;
 	
-	private int currentCrossfateMusicId;
+	private int currentCrossfadeMusicId;
 	private float currentFadeLerpFactor;
 
 
@@ -307,7 +307,7 @@ public class SoundManager : MonoBehaviour {
 		// Starting by name is what lets a crossfade in progress be stopped here. The coroutine
 		// reads its target and speed from the fields below.
 		StopCoroutine("CrossfadeMusicCor");
-		this.currentCrossfateMusicId = (int)_music;
+		this.currentCrossfadeMusicId = (int)_music;
 		this.currentFadeLerpFactor = fadeLerpFactor;
 		
 		StartCoroutine("CrossfadeMusicCor");
@@ -355,7 +355,7 @@ public class SoundManager : MonoBehaviour {
 
 	
 	private IEnumerator CrossfadeMusicCor() {
-		int clipIndex = currentCrossfateMusicId;
+		int clipIndex = currentCrossfadeMusicId;
 		float fadeLerpFactor = currentFadeLerpFactor;
 		
 		Debug.Log("musicSources.Length = " + musicSources.Length + ", clipIndex = " + clipIndex +  ", currentPlayedMusicIndex = " + currentPlayedMusicIndex);

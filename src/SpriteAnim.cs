@@ -26,8 +26,8 @@ public class SpriteAnim : MonoBehaviour {
 	[HideInInspector]
 	exSprite sprite;
 
-	float tmpTime;
-	float deltaTime;
+	float animStartTime;
+	float animTime;
 
 	public bool disableRenderer;
 	public bool bypassDebug;
@@ -91,7 +91,7 @@ public class SpriteAnim : MonoBehaviour {
 			return;
 		}
 
-		tmpTime = Time.realtimeSinceStartup;
+		animStartTime = Time.realtimeSinceStartup;
 		show = true;
 
 		sprite.enabled = true;
@@ -126,7 +126,7 @@ public class SpriteAnim : MonoBehaviour {
 			return;
 		}
 
-		tmpTime = Time.realtimeSinceStartup;
+		animStartTime = Time.realtimeSinceStartup;
 		show = false;
 		enabled = true;
 	}
@@ -140,12 +140,12 @@ public class SpriteAnim : MonoBehaviour {
 
         // Measured from when Show or Hide was called, not from the last frame, so the Lerp factor
         // grows over time. At speed .5 it reaches 1 after 2 seconds and lands on the target.
-        deltaTime = Time.realtimeSinceStartup - tmpTime;
+        animTime = Time.realtimeSinceStartup - animStartTime;
 
 		if (show) {
 			// Snaps to the target once alpha is within .03 of it.
 			if (Mathf.Abs(sprite.color.a - currentColor.a) > .03f) {
-				sprite.color = Color.Lerp(sprite.color, currentColor, deltaTime * speed);
+				sprite.color = Color.Lerp(sprite.color, currentColor, animTime * speed);
 			}
 			else {
 				sprite.color = currentColor;
@@ -154,7 +154,7 @@ public class SpriteAnim : MonoBehaviour {
 		}
 		else {
 			if (Mathf.Abs(sprite.color.a - currentHideColor.a) > .03f) {
-				sprite.color = Color.Lerp(sprite.color, currentHideColor, deltaTime * speed);
+				sprite.color = Color.Lerp(sprite.color, currentHideColor, animTime * speed);
 			}
 			else {
 				sprite.color = currentHideColor;
