@@ -258,7 +258,7 @@ public class AchievementsManager : MonoBehaviour
 	
 	private float GetProgress(int count, float target)
 	{
-		return ((float) count) / target;
+		return count / target;
 	}
 	
 	public void ReportAchievement(AchievementType type, float progress = 1.0f) {

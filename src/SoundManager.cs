@@ -198,7 +198,7 @@ public class SoundManager : MonoBehaviour {
 		}
 		
 		// -1 means no music is playing.
-		if ((int)currentPlayedMusicIndex == (int)_music) {
+		if (currentPlayedMusicIndex == (int)_music) {
 		  
 		  return;                     //ta sama mucha nie gra
 		}
@@ -298,7 +298,7 @@ public class SoundManager : MonoBehaviour {
 			return;
 		}
 		
-		if ((int)currentPlayedMusicIndex == (int)_music) {
+		if (currentPlayedMusicIndex == (int)_music) {
 		  
 		  return;                     //ta sama mucha nie gra
 		}
@@ -319,7 +319,7 @@ public class SoundManager : MonoBehaviour {
 			return;
 		}
 		
-		if ((int)_music == (int)currentPlayedMusicIndex) {
+		if ((int)_music == currentPlayedMusicIndex) {
 		  
 		  return;                     //ta sama mucha nie gra
 		}

@@ -160,7 +160,7 @@ namespace SyvoVex
             if (File.Exists(filePath))
             {
                 byte[] bytes = File.ReadAllBytes(filePath);
-                return (GhostRecordsTable)Serializer.Deserialize<GhostRecordsTable>(bytes);
+                return Serializer.Deserialize<GhostRecordsTable>(bytes);
             }
             return null;
         }
