@@ -41,8 +41,7 @@ public class GameOverPopup : MonoBehaviour {
 
 	private void Start () {
 		
-		float localZ = transform.position.z;
-		transform.position = new Vector3(0f, 0f, localZ);
+		transform.position = new Vector3(0f, 0f, transform.position.z);
         timer.OnCountdownOver += CountdownOver;
 		GameScript.Instance.OnGameStarts += GameStart;
 	

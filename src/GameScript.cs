@@ -361,18 +361,16 @@ public class GameScript : MonoBehaviour
     {
         EasyModePurchased = true;
         modeButtonController.EnableAfterButton();
-        bool v = !EasyMode;
-        EasyMode = v;
-        modeButtonController.SwitchMode(v);
+        EasyMode = !EasyMode;
+        modeButtonController.SwitchMode(EasyMode);
     }
 
     public void SwitchEasyMode()
     {
         if (EasyModePurchased)
         {
-            bool v = !EasyMode;
-            EasyMode = v;
-            modeButtonController.SwitchMode(v);
+            EasyMode = !EasyMode;
+            modeButtonController.SwitchMode(EasyMode);
         }
         else
         {
@@ -2570,16 +2568,12 @@ public class GameScript : MonoBehaviour
 			}
 		}
 		
-		int count = coinsShopElements.Length;
-		int i2 = 0;
-		for (int i = i2; i < count; i++)
+		for (int i = 0; i < coinsShopElements.Length; i++)
 		{
 			coinsShopElements[i].Show();
 		}
 		
-		count = coinsShopSpriteElements.Length;
-		i2 = 0;
-		for (int i = i2; i < count; i++)
+		for (int i = 0; i < coinsShopSpriteElements.Length; i++)
 		{
 			coinsShopSpriteElements[i].Show();
 		}
@@ -3158,9 +3152,8 @@ public class GameScript : MonoBehaviour
 		{
 			Debug.Log("OpenSharingMenu: " + shareTxt.Replace("$SCORE", GetNumberString(reachedFloor)));
 		}
-		string pathToImage = string.Empty;
 		string[] shareItems = new string[2];
-		pathToImage = Application.persistentDataPath + "/screenshot.png";
+		string pathToImage = Application.persistentDataPath + "/screenshot.png";
 		yield return StartCoroutine(TakingScreenshot("screenshot.png"));
 		shareItems[1] = pathToImage;
 		// Both "$SCORE" and "_result_" placeholders in the remote message are replaced with the

@@ -14,9 +14,8 @@ public class PausePopup : MonoBehaviour {
 	
 	private void Start () {
 		
-		float localZ = transform.position.z;
 		// Centres the popup on x and y but keeps its own depth.
-		transform.position = new Vector3(0f, 0f, localZ);
+		transform.position = new Vector3(0f, 0f, transform.position.z);
 		
 	}
 	

@@ -1453,9 +1453,7 @@ public class PluginsBinding : MonoBehaviour
 		// half-height, times screen height. Extents of 0.5 with orthographic size 5 on a 1920 px
 		// screen gives 192.
 		float ePercent    = (iconAds[0].GetComponent<Renderer>().bounds.extents.y / orthoSize);		
-		int iconSizeComplex = (int)(UnityEngine.Screen.height * ePercent);	
-
-		return iconSizeComplex;
+		return (int)(UnityEngine.Screen.height * ePercent);
 	}
 	
 	public void ShowIconAds(float delay)
@@ -1626,11 +1624,7 @@ public class PluginsBinding : MonoBehaviour
 	
 	public string GetAppLink()
 	{
-		string appLink = string.Empty;
-			
-		appLink = PluginManager.GetAppLink();
-		
-		return appLink;
+		return PluginManager.GetAppLink();
 	}
 
 	public string GetInAppPriceAndCurrencyCode(ProductName product)
@@ -1640,20 +1634,14 @@ public class PluginsBinding : MonoBehaviour
 
 	public string[] GetInAppPriceAndSymbol(ProductName product)
 	{
-		string price = string.Empty;
-		string currencyCode = string.Empty;
-
-		price = PluginManager.GetInappPrice(inAppId[(int)product], out currencyCode);
+		string currencyCode;
+		string price = PluginManager.GetInappPrice(inAppId[(int)product], out currencyCode);
 		return new string[] {price, currencyCode};
 	}
 	
 	public string GetInAppFormattedPrice(ProductName product)
 	{
-		string price = string.Empty;
-		
-		price = PluginManager.GetInappFormattedPrice(inAppId[(int)product]);
-		
-		return price;
+		return PluginManager.GetInappFormattedPrice(inAppId[(int)product]);
 	}
 
 	public bool IsInReview()

@@ -241,9 +241,8 @@ public class SoundManager : MonoBehaviour {
 
 		float minTime = float.MaxValue;
 		int minTimeIndex = 0;
-		int i = 0; 
 		
-		for (i = 0; i < sfxBufforClipCount; i++) {
+		for (int i = 0; i < sfxBufforClipCount; i++) {
 			
 			if (!sfxSources[i].isPlaying) {
 

@@ -142,16 +142,14 @@ namespace SyvoVex
             // Serializes only the first ghostDataIndex records, base64-encoded for sharing.
             GhostRecordsTable t = new GhostRecordsTable(ghostDataIndex, ghostData);
             byte[] bytes = Serializer.Serialize(t);
-            string s = Convert.ToBase64String(bytes);
-            return s;
+            return Convert.ToBase64String(bytes);
         }
 
         public static GhostRecordsTable LoadFromAdditionalData()
         {
             // Reads the shared data from the plugin, not from the data argument.
             byte[] bytes = Convert.FromBase64String(PluginsBinding.Instance.currentAdditionalData);
-            GhostRecordsTable t = Serializer.Deserialize<GhostRecordsTable>(bytes);
-            return t;
+            return Serializer.Deserialize<GhostRecordsTable>(bytes);
         }
 
         public static GhostRecordsTable LoadFromFile()
