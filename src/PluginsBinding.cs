@@ -208,8 +208,6 @@ public class PluginsBinding : MonoBehaviour
 		}
 		
 		pluginManagerIsReady = true;
-		
-		pluginManagerIsReady = true;
 	}
 	
 	/// <summary>
