@@ -218,7 +218,7 @@ public class PluginsBinding : MonoBehaviour
 	{
 		get
 		{
-			return (BonusType)PlayerPrefs.GetInt("BonusType", 0);
+			return (BonusType)PlayerPrefs.GetInt("BonusType", (int)BonusType.None);
 		}
 		set
 		{
