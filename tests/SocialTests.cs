@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The main menu's social jobs: rate, Facebook and Twitter rewards, share, more games, leaderboards,
+/// The main menu's social features: rate, Facebook and Twitter rewards, share, more games, leaderboards,
 /// achievements and the back key.
 /// </summary>
 public class SocialTests
