@@ -1809,10 +1809,10 @@ public class GameScript : MonoBehaviour
 						ghostPlayer.Play(PluginsBinding.Instance.currentAdditionalData);
 						ghostPlayer.OnPlaybackStop += this.EnableGhostBirdX;
 						ghostPlayerBirds[ghostBirdId].SetActive(true);
-						Color gc = birds[ghostBirdId].GetComponent<BirdAnim>().bubbleColor;
+						Color ghostColor = birds[ghostBirdId].GetComponent<BirdAnim>().bubbleColor;
 						// The ghost bubble and icon use the bird's colour at 66% alpha, so the
 						// ghost reads as translucent.
-						gc.a = 0.66f;
+						ghostColor.a = 0.66f;
 						
 						if (Logger.DEBUG)
 						{
@@ -1821,14 +1821,14 @@ public class GameScript : MonoBehaviour
 						if (PluginsBinding.Instance.currentGhostIco == null)
 						{
 							defaultGhostIco.enabled = true;
-							defaultGhostIco.color = gc;
+							defaultGhostIco.color = ghostColor;
 						}
 						else
 						{
 							defaultGhostIco.enabled = false;
 						}
 						updateGhostIndicatorPosition = true;
-						BubbleManager.Instance.EnableGhostBubble(ghostPlayer.bodyTrans, gc, birds[ghostBirdId].GetComponent<BirdAnim>().bubbleType);
+						BubbleManager.Instance.EnableGhostBubble(ghostPlayer.bodyTrans, ghostColor, birds[ghostBirdId].GetComponent<BirdAnim>().bubbleType);
 						
 						
 						if (Logger.DEBUG)
@@ -2180,7 +2180,7 @@ public class GameScript : MonoBehaviour
 	
 	private Vector3 tutorialButtonStartPos;
 	
-	private void HideShoptutorial()
+	private void HideShopTutorial()
 	{
 		PlayerPrefs.SetInt("ShowTutorial", 0);
 		StartCoroutine(ShopTutorialHideAnim());
@@ -2592,7 +2592,7 @@ public class GameScript : MonoBehaviour
         shopButtonsAndCrosspromoManager.OpenBirdsShop();
 		if (shopTutorialObject.activeSelf)
 		{
-			HideShoptutorial();
+			HideShopTutorial();
             birdShopScroller.SetSliderPos(0);
 		}
 		

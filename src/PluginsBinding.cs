@@ -415,7 +415,7 @@ public class PluginsBinding : MonoBehaviour
 		
 		int? count = null;
 		
-		int wd = 0;
+		int attempts = 0;
 		
 		do
 		{
@@ -425,7 +425,7 @@ public class PluginsBinding : MonoBehaviour
 			
 			// Polls about every 0.33 seconds for at most 27 attempts, around 9 seconds, then gives
 			// up without updating the notification.
-			if (wd++ > 25)
+			if (attempts++ > 25)
 			{
 				Debug.Log("(count==null) - FirstCheckChallangesCount coroutine canceled");
 				yield break;
@@ -1497,7 +1497,7 @@ public class PluginsBinding : MonoBehaviour
 		
 		float x = 0;
 		float y = 0;
-		float e = 0;
+		float size = 0;
 
 		for (int i = 0; i < iconAds.Length; i++)
 		{
@@ -1511,15 +1511,15 @@ public class PluginsBinding : MonoBehaviour
 			{
 				// In the editor the size is derived from the width and rescaled to a 1024 px tall
 				// reference screen.
-				e = (int)(UnityEngine.Screen.width * ePercent);
-				e *= 1024f / UnityEngine.Screen.height;
+				size = (int)(UnityEngine.Screen.width * ePercent);
+				size *= 1024f / UnityEngine.Screen.height;
 			}
 			else
 			{
-				e = (int)(UnityEngine.Screen.height * ePercent);
+				size = (int)(UnityEngine.Screen.height * ePercent);
 			}
 
-			PluginManager.RegisterInteractiveIconPlace((int)x, (int)y, (int)e);
+			PluginManager.RegisterInteractiveIconPlace((int)x, (int)y, (int)size);
 		}
 	}
 	

@@ -163,12 +163,12 @@ namespace SyvoVex
             return null;
         }
 
-        static string BinnarySerializeObject(System.Object data)
+        static string BinarySerializeObject(System.Object data)
         {
             return null;
         }
 
-        static System.Object BinnaryDeSerializeObject(string data)
+        static System.Object BinaryDeserializeObject(string data)
         {
             return null;
         }
